@@ -22,7 +22,7 @@ namespace PritaVel.Helper
         /// <summary>
         /// The database to use; by default PritaVel.db in the current directory.
         /// </summary>
-        public static string ConnectionString = "Data Source=PritaVel.db";
+        public static string ConnectionString { get; set; } = "Data Source=PritaVel.db";
 
         /// <summary>
         /// The printer row; an empty PrinterAccounting when there is none.

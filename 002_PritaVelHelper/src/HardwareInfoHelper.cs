@@ -1,3 +1,4 @@
+using System;
 using System.Management;
 
 namespace PritaVel.Helper
@@ -32,10 +33,10 @@ namespace PritaVel.Helper
             {
                 foreach (ManagementBaseObject item in searcher.Get())
                 {
-                    var value = item[propertyName];
-                    if (value != null && !string.IsNullOrEmpty(value.ToString().Trim()))
+                    var value = Convert.ToString(item[propertyName]).Trim();
+                    if (value.Length > 0)
                     {
-                        return value.ToString().Trim();
+                        return value;
                     }
                 }
             }

@@ -32,11 +32,10 @@ namespace SnmpSharpNet
             VbList = new VbCollection();
         }
 
-        public PduType Type { get; private set; }
+        internal PduType Type { get; private set; }
         public VbCollection VbList { get; private set; }
         public int RequestId { get; set; }
         public int ErrorStatus { get; internal set; }
-        public int ErrorIndex { get; internal set; }
         public int NonRepeaters { get; set; }
         public int MaxRepetitions { get; set; }
     }
@@ -89,7 +88,8 @@ namespace SnmpSharpNet
             var pdu = new Pdu((PduType)tag);
             pdu.RequestId = (int)body.ReadInteger();
             pdu.ErrorStatus = (int)body.ReadInteger();
-            pdu.ErrorIndex = (int)body.ReadInteger();
+            // error-index
+            body.ReadInteger();
             var vbs = body.Read(0x30);
             while (!vbs.AtEnd)
             {

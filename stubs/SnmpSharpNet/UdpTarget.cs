@@ -16,7 +16,7 @@ namespace SnmpSharpNet
             Version = SnmpVersion.Ver1;
         }
 
-        public OctetString Community { get; private set; }
+        internal OctetString Community { get; private set; }
         public SnmpVersion Version { get; set; }
     }
 
