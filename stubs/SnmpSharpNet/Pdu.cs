@@ -20,7 +20,6 @@ namespace SnmpSharpNet
     {
         Get = 0xA0,
         GetNext = 0xA1,
-        Response = 0xA2,
         GetBulk = 0xA5
     }
 
