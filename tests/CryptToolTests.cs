@@ -84,6 +84,27 @@ namespace PritaVel.Tests
 
                 Assert.Equal(cipherText, RSAHelper.EncryptStringToBase64StringWithPrivateKey(text, rsa));
                 Assert.Equal(text, RSAHelper.DecryptStringFromBase64StringWithPublicKey(cipherText, rsa));
+
+                // The first cipher block of this text has a leading zero byte.
+                var zeroLed = "printer 72 counter report " + new string('x', 120);
+                Assert.Equal(zeroLed, RSAHelper.DecryptStringFromBase64String(RSAHelper.EncryptStringToBase64String(zeroLed, privateKey), publicKey));
+            }
+        }
+
+        [Fact]
+        public void RSAHelper_ProviderWithOnlyThePublicKeyEncryptsAndDecrypts()
+        {
+            var text = "M=cpu|disk:install;C=客户;P=10;E=2099-12-31;" + new string('x', 150);
+            using (var rsa = TestKeys.Rsa())
+            using (var publicOnly = new RSACryptoServiceProvider())
+            {
+                publicOnly.ImportParameters(rsa.ExportParameters(false));
+
+                var cipherText = RSAHelper.EncryptStringToBase64StringWithPublicKey(text, publicOnly);
+                Assert.Equal(cipherText, Convert.ToBase64String(RSAHelper.EncryptStringToBytesWithPublicKey(text, publicOnly)));
+                Assert.Equal(text, RSAHelper.DecryptStringFromBase64StringWithPrivateKey(cipherText, rsa));
+                Assert.Equal(text, RSAHelper.DecryptStringFromBase64StringWithPublicKey(
+                    RSAHelper.EncryptStringToBase64StringWithPrivateKey(text, rsa), publicOnly));
             }
         }
 

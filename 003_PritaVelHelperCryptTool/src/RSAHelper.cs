@@ -79,7 +79,9 @@ namespace PritaVel.Helper.CryptTool
             BigInteger decrypt = new BigInteger(block);
 
             // DEC is decrypted the secure data 
-            return  decrypt.modPow(d, n).getBytes();
+            var enBytes = decrypt.modPow(d, n).getBytes();
+            //密文不足一段时在前面补0，解密才能按BlockSize分段
+            return new byte[BlockSize - enBytes.Length].Concat(enBytes).ToArray();
         }
 
         /// <summary>
@@ -159,7 +161,7 @@ namespace PritaVel.Helper.CryptTool
         public static byte[] EncryptStringToBytesWithPublicKey(string sourceString, RSACryptoServiceProvider key)
         {
             //解析公钥
-            var rp = key.ExportParameters(true);
+            var rp = key.ExportParameters(false);
             BigInteger e = new BigInteger(rp.Exponent);
             BigInteger n = new BigInteger(rp.Modulus);
             //加密
@@ -201,7 +203,7 @@ namespace PritaVel.Helper.CryptTool
         public static string EncryptStringToBase64StringWithPublicKey(string sourceString, RSACryptoServiceProvider key)
         {
             //解析公钥
-            var rp = key.ExportParameters(true);
+            var rp = key.ExportParameters(false);
             BigInteger e = new BigInteger(rp.Exponent);
             BigInteger n = new BigInteger(rp.Modulus);
             return EncryptStringToBase64String(sourceString, e, n);
@@ -283,7 +285,7 @@ namespace PritaVel.Helper.CryptTool
         public static string DecryptStringFromBytesWithPublicKey(byte[] encryptBytes, RSACryptoServiceProvider key)
         {
             //解析公钥
-            var rp = key.ExportParameters(true);
+            var rp = key.ExportParameters(false);
             BigInteger e = new BigInteger(rp.Exponent);
             BigInteger n = new BigInteger(rp.Modulus);
             //解密
