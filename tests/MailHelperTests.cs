@@ -27,6 +27,8 @@ namespace PritaVel.Tests
                 Assert.Contains("text/html", server.Data);
                 Assert.Contains("report.csv", server.Data);
                 Assert.EndsWith("] - INFO:Send Email successfully.", File.ReadAllText(LogFile("MailLogs.txt")).Trim());
+                // The attachment is released once the mail is sent.
+                File.Open(attachment, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             }
         }
 

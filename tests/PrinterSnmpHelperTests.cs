@@ -92,11 +92,12 @@ namespace PritaVel.Tests
         }
 
         [Fact]
-        public void GetFirmwareDate_ReadsCidateAndFwver()
+        public void GetFirmwareDate_ReadsCidateFwverAndPlainTextDate()
         {
             var colour = PrinterSnmpHelper.GetFirmwareDate(Colour);
             Assert.Equal(new DateTime(2016, 3, 15), colour);
             Assert.Equal(new DateTime(2015, 6, 30), PrinterSnmpHelper.GetFirmwareDate(Mono));
+            Assert.Equal(new DateTime(2014, 1, 2), PrinterSnmpHelper.GetFirmwareDate(PrinterStandIns.Label));
 
             var expected = (DateTime.Now - colour.Value).TotalDays / 365.2422;
             Assert.InRange((double)PrinterSnmpHelper.GetPrinterAge(colour), expected - 0.01, expected + 0.01);

@@ -40,14 +40,16 @@ namespace PritaVel.Tests
 
     /// <summary>
     /// Starts the snmpd printer stand-ins from stubs/printers for the tests that use them: the colour
-    /// printer on 127.0.0.2, the mono printer on 127.0.0.3; 127.0.0.4 has no agent. Counter settings
-    /// come from the test database, with an enterprise-367 row for the colour printer's vendor counters.
+    /// printer on 127.0.0.2, the mono printer on 127.0.0.3, the label printer on 127.0.0.5; 127.0.0.4
+    /// has no agent. Counter settings come from the test database, with an enterprise-367 row for the
+    /// colour printer's vendor counters.
     /// </summary>
     public class PrinterStandIns : IDisposable
     {
         public const string Colour = "127.0.0.2";
         public const string Mono = "127.0.0.3";
         public const string Silent = "127.0.0.4";
+        public const string Label = "127.0.0.5";
         private const string VendorCounter = "1.3.6.1.4.1.367.3.2.1.2.19.5.1.9.";
 
         public PrinterStandIns()

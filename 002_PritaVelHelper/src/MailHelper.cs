@@ -21,12 +21,12 @@ namespace PritaVel.Helper
             string smtpUserPassword, string smtpFrom, string smtpTo,
             string smtpSubject, string attachPath, out string info)
         {
+            var mail = new MailMessage();
             try
             {
                 // Recipients are separated by ';'; an address that cannot be parsed is logged and
                 // skipped, and the rest are still sent to.
                 var to = smtpTo.Split(';');
-                var mail = new MailMessage();
                 foreach (var toUser in to)
                 {
                     try
@@ -118,6 +118,15 @@ namespace PritaVel.Helper
                 info = "ERROR: Send Email Error." + ex;
                 LogHelper.WriteMailLogToFile(info);
                 return false;
+            }
+            finally
+            {
+                // The attachments hold their files open until they are disposed.
+                foreach (var attachment in mail.Attachments)
+                {
+                    attachment.Dispose();
+                }
+                mail.Dispose();
             }
         }
 

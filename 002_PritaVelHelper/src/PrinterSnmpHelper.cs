@@ -65,7 +65,15 @@ namespace PritaVel.Helper
 
             // The reply is cast to a version 1 packet. The version argument must therefore produce
             // that packet type, or the cast throws.
-            var result = (SnmpV1Packet)target.Request(pdu, agentParam);
+            SnmpV1Packet result;
+            try
+            {
+                result = (SnmpV1Packet)target.Request(pdu, agentParam);
+            }
+            finally
+            {
+                target.Close();
+            }
             if (result != null)
             {
                 //ensure valid packet reveived
@@ -79,7 +87,6 @@ namespace PritaVel.Helper
                     }
                 }
             }
-            target.Close();
             return oidValueList;
         }
 
@@ -92,11 +99,12 @@ namespace PritaVel.Helper
         /// <param name="port">the default port is 161</param>
         public static string GetOidValue(string ip, string oid, SnmpVersion version = SnmpVersion.Ver1, int port = 161)
         {
+            UdpTarget target = null;
             try
             {
                 var agentParam = new AgentParameters(new OctetString(SnmpCommunity));
                 agentParam.Version = version;
-                var target = new UdpTarget(new IpAddress(ip), port, 2000, 1);
+                target = new UdpTarget(new IpAddress(ip), port, 2000, 1);
                 var pdu = new Pdu(PduType.Get);
                 pdu.VbList.Add(oid);
 
@@ -110,7 +118,6 @@ namespace PritaVel.Helper
                 {
                     // The value is taken from the first varbind only, because exactly one OID was
                     // requested.
-                    target.Close();        
                     return result.Pdu.VbList[0].Value.ToString();
                 }
                 else
@@ -121,6 +128,13 @@ namespace PritaVel.Helper
             catch
             {
                 return null;
+            }
+            finally
+            {
+                if (target != null)
+                {
+                    target.Close();
+                }
             }
         }
         #endregion
@@ -1978,7 +1992,16 @@ namespace PritaVel.Helper
 
                 // make the request
                 //
-                var result = (SnmpV2Packet)agent.Request(pdu, param);
+                SnmpV2Packet result;
+                try
+                {
+                    result = (SnmpV2Packet)agent.Request(pdu, param);
+                }
+                catch
+                {
+                    agent.Close();
+                    throw;
+                }
 
 
                 // if result is null then agent didn't
@@ -2029,6 +2052,7 @@ namespace PritaVel.Helper
         /// <param name="port">snmp port</param>
         public static Dictionary<string, string> GetSubTreeByVer1(string ip, string irootOid, int port = 161)
         {
+            UdpTarget agent = null;
             try
             {
                 var oidValueList = new Dictionary<string, string>();
@@ -2038,7 +2062,7 @@ namespace PritaVel.Helper
 
                 var param = new AgentParameters(new OctetString(communityString));
                 param.Version = version;
-                var agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
+                agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
                 var rootOid = new Oid(irootOid);
                 var lastOid = (Oid)rootOid.Clone();
                 // GetNext returns one OID per request, so a subtree of n rows takes n + 1 round
@@ -2080,7 +2104,6 @@ namespace PritaVel.Helper
                         }
                     }
                 }
-                agent.Close();
                 return oidValueList;
             }
             catch (Exception)
@@ -2089,6 +2112,13 @@ namespace PritaVel.Helper
                 // null differently from an empty dictionary, which means the agent answered but
                 // has nothing under the root.
                 return null;
+            }
+            finally
+            {
+                if (agent != null)
+                {
+                    agent.Close();
+                }
             }
         }
 
@@ -2101,6 +2131,7 @@ namespace PritaVel.Helper
         /// <param name="port">snmp port</param>
         public static Dictionary<Oid, AsnType> GetSubTreeAsnTypeValuesByVer1(string ip, string irootOid, int port = 161)
         {
+            UdpTarget agent = null;
             try
             {
                 var oidValueList = new Dictionary<Oid, AsnType>();
@@ -2110,7 +2141,7 @@ namespace PritaVel.Helper
 
                 var param = new AgentParameters(new OctetString(communityString));
                 param.Version = version;
-                var agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
+                agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
                 var rootOid = new Oid(irootOid);
                 var lastOid = (Oid)rootOid.Clone();
                 var pdu = new Pdu(PduType.GetNext);
@@ -2150,12 +2181,18 @@ namespace PritaVel.Helper
                         }
                     }
                 }
-                agent.Close();
                 return oidValueList;
             }
             catch (Exception)
             {
                 return null;
+            }
+            finally
+            {
+                if (agent != null)
+                {
+                    agent.Close();
+                }
             }
         }
 
@@ -2164,6 +2201,7 @@ namespace PritaVel.Helper
         /// </summary>
         public static Dictionary<string, AsnType> GetWalkByVer1(string ip, string irootOid, int port = 161)
         {
+            UdpTarget agent = null;
             try
             {
                 var oidValueList = new Dictionary<string, AsnType>();
@@ -2173,7 +2211,7 @@ namespace PritaVel.Helper
 
                 var param = new AgentParameters(new OctetString(communityString));
                 param.Version = version;
-                var agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
+                agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
                 var rootOid = new Oid(irootOid);
                 var lastOid = (Oid)rootOid.Clone();
                 var pdu = new Pdu(PduType.GetNext);
@@ -2211,7 +2249,6 @@ namespace PritaVel.Helper
                         }
                     }
                 }
-                agent.Close();
                 return oidValueList;
             }
             catch (Exception)
@@ -2219,6 +2256,13 @@ namespace PritaVel.Helper
                 // This gives the same walk as GetSubTreeAsnTypeValuesByVer1, but with the OID text
                 // as the key.
                 return null;
+            }
+            finally
+            {
+                if (agent != null)
+                {
+                    agent.Close();
+                }
             }
         }
         #endregion
@@ -2292,11 +2336,12 @@ namespace PritaVel.Helper
             if (!string.IsNullOrEmpty(modelName))
             {
                 DateTime dateValue;
-                // The date is read from the ten characters right after "CIDATE ". If the text ends
-                // before then, Substring throws, so the tag must be followed by a full MM/dd/yyyy
-                // value.
+                // The date is read from the ten characters right after "CIDATE ", when the text
+                // holds that many.
                 var cidateTagIndex = modelName.IndexOf("CIDATE ", StringComparison.InvariantCultureIgnoreCase);
-                if (cidateTagIndex >= 0 && DateTime.TryParseExact(
+                if (cidateTagIndex >= 0
+                    && modelName.Length >= cidateTagIndex + "CIDATE ".Length + "MM/dd/yyyy".Length
+                    && DateTime.TryParseExact(
                     modelName.Substring(cidateTagIndex + "CIDATE ".Length, "MM/dd/yyyy".Length),
                     "MM/dd/yyyy",
                     System.Globalization.CultureInfo.InvariantCulture,
@@ -2364,9 +2409,14 @@ namespace PritaVel.Helper
                     }
                 }
             }
-            // This step runs only when the system description gave no date. The value is
-            // hex-decoded first, because it may come back as a hex dump.
-            var innerData = HpStringToUtf8(GetOidValue(ip, "1.3.6.1.4.1.11.2.3.9.4.2.1.1.3.5.0"));
+            // This step runs only when the system description gave no date. A value that comes
+            // back as a hex dump, its bytes separated by spaces, is hex-decoded first; a printable
+            // value such as "20110105" is used as it is.
+            var innerData = GetOidValue(ip, "1.3.6.1.4.1.11.2.3.9.4.2.1.1.3.5.0");
+            if (innerData != null && innerData.Contains(" "))
+            {
+                innerData = HpStringToUtf8(innerData);
+            }
             if (innerData != null)
             {
                 const string dateFormat = "yyyyMMdd";
@@ -2420,9 +2470,9 @@ namespace PritaVel.Helper
                 //Roicoh ignore last 4 digital!!               
                 const string rfverFormat = "yyMMdd";
                 DateTime rfDateTime;
-                // Only the first six characters are parsed, as yyMMdd. A reply shorter than six
-                // characters makes Substring throw.
-                if (DateTime.TryParseExact(rf1Firmware.Substring(0, rfverFormat.Length), rfverFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out rfDateTime))
+                // Only the first six characters are parsed, as yyMMdd. A shorter reply gives no date.
+                if (rf1Firmware.Length >= rfverFormat.Length
+                    && DateTime.TryParseExact(rf1Firmware.Substring(0, rfverFormat.Length), rfverFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out rfDateTime))
                 {
                     return rfDateTime;
                 }

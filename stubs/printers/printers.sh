@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Printer stand-ins (not real devices): one snmpd per printer on its own loopback address, port 161.
-# colour.conf answers on 127.0.0.2, mono.conf on 127.0.0.3; 127.0.0.4 has no agent.
+# colour.conf answers on 127.0.0.2, mono.conf on 127.0.0.3, label.conf on 127.0.0.5; 127.0.0.4 has no agent.
 # Usage: printers.sh start|stop   (as root, for port 161)
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
@@ -8,7 +8,7 @@ run=${TMPDIR:-/tmp}
 
 stop()
 {
-    for name in colour mono; do
+    for name in colour mono label; do
         if [ -f "$run/printer-$name.pid" ]; then
             kill "$(cat "$run/printer-$name.pid")" 2>/dev/null || true
             rm -f "$run/printer-$name.pid"
@@ -19,7 +19,7 @@ stop()
 case "$1" in
     start)
         stop
-        for printer in colour:127.0.0.2 mono:127.0.0.3; do
+        for printer in colour:127.0.0.2 mono:127.0.0.3 label:127.0.0.5; do
             name=${printer%%:*}
             MIBS= snmpd -Ln -C -c "$here/$name.conf" -p "$run/printer-$name.pid" "udp:${printer#*:}:161"
         done
