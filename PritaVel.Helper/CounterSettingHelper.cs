@@ -12,7 +12,7 @@ namespace PritaVel.Helper
         /// <summary>
         /// 系统默认设定的企业号
         /// </summary>
-        private const string SysDefaultCouter = "0";
+        private const string SysDefaultEnterpriseNumber = "0";
 
         /// <summary>
         /// 客户的计数器设置
@@ -159,7 +159,7 @@ namespace PritaVel.Helper
 
                 // Found entries are added to the same inner dictionary. The outer entry is removed
                 // and re-added only so the key maps to that dictionary again.
-                cs = DbHelper.GetCounterSettingsTop1FromSysSetting(enterpriseNumber, model); ;
+                cs = DbHelper.GetCounterSettingsTop1FromSysSetting(enterpriseNumber, model);
                 if (!string.IsNullOrEmpty(cs.cid))
                 {
                     sysModel.Add(model, cs);
@@ -209,7 +209,7 @@ namespace PritaVel.Helper
             }
 
             // 3 找不到配置则找系统默认
-            if (sysCounterSettings.TryGetValue(SysDefaultCouter, out sysModel))
+            if (sysCounterSettings.TryGetValue(SysDefaultEnterpriseNumber, out sysModel))
             {
                 // 找型号为ALL对应的配置
                 CounterSetting cs;
@@ -222,8 +222,8 @@ namespace PritaVel.Helper
                 if (!string.IsNullOrEmpty(cs.cid))
                 {
                     sysModel.Add(DbHelper.ModelAll, cs);
-                    sysCounterSettings.Remove(SysDefaultCouter);
-                    sysCounterSettings.Add(SysDefaultCouter, sysModel);
+                    sysCounterSettings.Remove(SysDefaultEnterpriseNumber);
+                    sysCounterSettings.Add(SysDefaultEnterpriseNumber, sysModel);
                     return cs;
                 }
                 // The result may have an empty cid here. It is returned anyway, and callers use
@@ -238,8 +238,8 @@ namespace PritaVel.Helper
                 if (!string.IsNullOrEmpty(cs.cid))
                 {
                     sysModel.Add(DbHelper.ModelAll, cs);
-                    sysCounterSettings.Remove(SysDefaultCouter);
-                    sysCounterSettings.Add(SysDefaultCouter, sysModel);
+                    sysCounterSettings.Remove(SysDefaultEnterpriseNumber);
+                    sysCounterSettings.Add(SysDefaultEnterpriseNumber, sysModel);
                     return cs;
                 }
 
@@ -341,7 +341,7 @@ namespace PritaVel.Helper
             }
 
             // 3 找不到配置则找系统默认
-            if (sysCounterSettings.TryGetValue(SysDefaultCouter, out sysModel))
+            if (sysCounterSettings.TryGetValue(SysDefaultEnterpriseNumber, out sysModel))
             {
                 // 找型号为ALL对应的配置
                 CounterSetting cs2;
@@ -356,8 +356,8 @@ namespace PritaVel.Helper
                 if (!string.IsNullOrEmpty(cs2.cid))
                 {
                     sysModel.Add(DbHelper.ModelAll, cs2);
-                    sysCounterSettings.Remove(SysDefaultCouter);
-                    sysCounterSettings.Add(SysDefaultCouter, sysModel);
+                    sysCounterSettings.Remove(SysDefaultEnterpriseNumber);
+                    sysCounterSettings.Add(SysDefaultEnterpriseNumber, sysModel);
                     return cs2;
                 }
                 return cs2;
@@ -370,8 +370,8 @@ namespace PritaVel.Helper
                 if (!string.IsNullOrEmpty(counterSetting.cid))
                 {
                     sysModel.Add(DbHelper.ModelAll, counterSetting);
-                    sysCounterSettings.Remove(SysDefaultCouter);
-                    sysCounterSettings.Add(SysDefaultCouter, sysModel);
+                    sysCounterSettings.Remove(SysDefaultEnterpriseNumber);
+                    sysCounterSettings.Add(SysDefaultEnterpriseNumber, sysModel);
                     return counterSetting;
                 }
 
@@ -392,7 +392,7 @@ namespace PritaVel.Helper
             Dictionary<string, CounterSetting> sysModel;
             // Fetching the backup setting also fills the cache under enterprise "0", which is the
             // same entry that the lookup fallback uses.
-            if (sysCounterSettings.TryGetValue(SysDefaultCouter, out sysModel))
+            if (sysCounterSettings.TryGetValue(SysDefaultEnterpriseNumber, out sysModel))
             {
                 // 找型号为ALL对应的SOD设定
                 if (!sysModel.TryGetValue(DbHelper.ModelAll, out backUpCounterSetting))
@@ -402,8 +402,8 @@ namespace PritaVel.Helper
                     if (!string.IsNullOrEmpty(backUpCounterSetting.cid))
                     {
                         sysModel.Add(DbHelper.ModelAll, backUpCounterSetting);
-                        sysCounterSettings.Remove(SysDefaultCouter);
-                        sysCounterSettings.Add(SysDefaultCouter, sysModel);
+                        sysCounterSettings.Remove(SysDefaultEnterpriseNumber);
+                        sysCounterSettings.Add(SysDefaultEnterpriseNumber, sysModel);
                     }
                 }
             }
@@ -415,8 +415,8 @@ namespace PritaVel.Helper
                 if (!string.IsNullOrEmpty(backUpCounterSetting.cid))
                 {
                     sysModel.Add(DbHelper.ModelAll, backUpCounterSetting);
-                    sysCounterSettings.Remove(SysDefaultCouter);
-                    sysCounterSettings.Add(SysDefaultCouter, sysModel);
+                    sysCounterSettings.Remove(SysDefaultEnterpriseNumber);
+                    sysCounterSettings.Add(SysDefaultEnterpriseNumber, sysModel);
                 }
             }
 
