@@ -31,10 +31,10 @@ namespace PritaVel.Helper
                     // A failed delete is ignored; the line is then appended to the oversized file.
                     try
                     {
-                        File.Delete((logFilePath));
+                        File.Delete(logFilePath);
                     }
 
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         //未处理
                     }
@@ -70,10 +70,10 @@ namespace PritaVel.Helper
                 {
                     try
                     {
-                        File.Delete((logFilePath));
+                        File.Delete(logFilePath);
                     }
 
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         //未处理
                     }
@@ -106,10 +106,10 @@ namespace PritaVel.Helper
                 {
                     try
                     {
-                        File.Delete((logFilePath));
+                        File.Delete(logFilePath);
                     }
 
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         //未处理
                     }
