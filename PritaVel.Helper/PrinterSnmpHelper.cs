@@ -213,17 +213,17 @@ namespace PritaVel.Helper
 
             // This returns the first non-empty value, or an empty string when every value is empty
             // or nothing came back. It never returns null.
-            var temp = "";
+            var value = "";
             foreach (var item in result)
             {
                 if (!string.IsNullOrEmpty(item.Value.ToString()))
                 {
-                    temp = item.Value.ToString();
+                    value = item.Value.ToString();
                     break;
                 }
             }
 
-            return temp;
+            return value;
         }
         /// <summary>
         /// Get oid value
@@ -248,17 +248,17 @@ namespace PritaVel.Helper
 
             // Unlike the string overload, this returns the raw AsnType, so callers can inspect its
             // SNMP type. It is always sent as version 1.
-            object temp = null;
+            object value = null;
             foreach (var item in result)
             {
                 if (!string.IsNullOrEmpty(item.Value.ToString()))
                 {
-                    temp = item.Value;
+                    value = item.Value;
                     break;
                 }
             }
 
-            return temp;
+            return value;
         }
         #endregion
 
@@ -953,8 +953,7 @@ namespace PritaVel.Helper
         /// </summary>
         public static int GetEnterpriseNumber(string ip, SnmpVersion version = SnmpVersion.Ver1)
         {
-            var communityString = SnmpCommunity;
-            var snmp = new SimpleSnmp(ip, communityString);
+            var snmp = new SimpleSnmp(ip, SnmpCommunity);
 
             if (!snmp.Valid)
             {
@@ -991,8 +990,7 @@ namespace PritaVel.Helper
         /// <returns></returns>
         public static int GetPrinterDefaultEnterpriseNumber(string ip, SnmpVersion version = SnmpVersion.Ver1)
         {
-            var communityString = SnmpCommunity;
-            var snmp = new SimpleSnmp(ip, communityString);
+            var snmp = new SimpleSnmp(ip, SnmpCommunity);
 
             if (!snmp.Valid)
             {
@@ -1497,17 +1495,17 @@ namespace PritaVel.Helper
                 return "";
             }
 
-            var temp = "";
+            var value = "";
             foreach (var item in resultNameOid)
             {
-                temp = item.Value.ToString();
-                if (!string.IsNullOrEmpty(temp))
+                value = item.Value.ToString();
+                if (!string.IsNullOrEmpty(value))
                 {
                     break;
                 }
             }
 
-            return temp;
+            return value;
         }
 
         /// <summary>
@@ -1627,28 +1625,26 @@ namespace PritaVel.Helper
                 }
             }
 
-            var oidsCopyDuplex = printerCounterSetting.oid_copy_bw;
-            var oidsPrintDuplex = printerCounterSetting.oid_print_bw;
-            var oidsTotalDuplex = printerCounterSetting.oid_total_bw;
+            var oidCopyBw = printerCounterSetting.oid_copy_bw;
+            var oidPrintBw = printerCounterSetting.oid_print_bw;
+            var oidTotalBw = printerCounterSetting.oid_total_bw;
 
-            var total = 0;
-            int bwCopyDuplex, bwPrintDuplex;
-            var totalBw = total;
-            bwPrintDuplex = total;
-            bwCopyDuplex = total;
+            var bwCopy = 0;
+            var bwPrint = 0;
+            var totalBw = 0;
             // An OID left blank in the counter setting is never queried, and its counter stays 0.
             // A non-numeric reply is also forced to 0, because TryParse writes 0 on failure.
-            if ((!string.IsNullOrEmpty(oidsCopyDuplex)) && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidsCopyDuplex, version), out bwCopyDuplex)))
+            if ((!string.IsNullOrEmpty(oidCopyBw)) && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidCopyBw, version), out bwCopy)))
             {
-                bwCopyDuplex = 0;
+                bwCopy = 0;
             }
 
-            if ((!string.IsNullOrEmpty(oidsPrintDuplex)) && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidsPrintDuplex, version), out bwPrintDuplex)))
+            if ((!string.IsNullOrEmpty(oidPrintBw)) && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidPrintBw, version), out bwPrint)))
             {
-                bwPrintDuplex = 0;
+                bwPrint = 0;
             }
 
-            if ((!string.IsNullOrEmpty(oidsTotalDuplex)) && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidsTotalDuplex, version), out totalBw)))
+            if ((!string.IsNullOrEmpty(oidTotalBw)) && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidTotalBw, version), out totalBw)))
             {
                 totalBw = 0;
             }
@@ -1658,10 +1654,10 @@ namespace PritaVel.Helper
             // total is 0 gets the same sum, which is then 0 as well.
             if (totalBw == 0)
             {
-                totalBw = bwCopyDuplex + bwPrintDuplex;
+                totalBw = bwCopy + bwPrint;
             }
-            totalBwCopy = bwCopyDuplex.ToString();
-            totalBwPrint = bwPrintDuplex.ToString();
+            totalBwCopy = bwCopy.ToString();
+            totalBwPrint = bwPrint.ToString();
 
             return totalBw.ToString();
         }
@@ -1696,29 +1692,27 @@ namespace PritaVel.Helper
                 }
             }
 
-            var oidsCopyDuplex = printerCounterSetting.oid_copy_color;
-            var oidsPrintDuplex = printerCounterSetting.oid_print_color;
-            var oidsTotalDuplex = printerCounterSetting.oid_total_color;
+            var oidCopyColor = printerCounterSetting.oid_copy_color;
+            var oidPrintColor = printerCounterSetting.oid_print_color;
+            var oidTotalColor = printerCounterSetting.oid_total_color;
 
-            var total = 0;
-            int colorCopyDuplex, colorPrintDuplex;
-            var totalColor = total;
-            colorPrintDuplex = total;
-            colorCopyDuplex = total;
-            if ((!string.IsNullOrEmpty(oidsCopyDuplex))
-                && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidsCopyDuplex, version), out colorCopyDuplex)))
+            var colorCopy = 0;
+            var colorPrint = 0;
+            var totalColor = 0;
+            if ((!string.IsNullOrEmpty(oidCopyColor))
+                && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidCopyColor, version), out colorCopy)))
             {
-                colorCopyDuplex = 0;
+                colorCopy = 0;
             }
 
-            if ((!string.IsNullOrEmpty(oidsPrintDuplex))
-                && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidsPrintDuplex, version), out colorPrintDuplex)))
+            if ((!string.IsNullOrEmpty(oidPrintColor))
+                && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidPrintColor, version), out colorPrint)))
             {
-                colorPrintDuplex = 0;
+                colorPrint = 0;
             }
 
-            if ((!string.IsNullOrEmpty(oidsTotalDuplex))
-                && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidsTotalDuplex, version), out totalColor)))
+            if ((!string.IsNullOrEmpty(oidTotalColor))
+                && (!int.TryParse(GetOidValue2BySimpleSnmp(ip, oidTotalColor, version), out totalColor)))
             {
                 totalColor = 0;
             }
@@ -1727,10 +1721,10 @@ namespace PritaVel.Helper
             // becomes copy plus print.
             if (totalColor == 0)
             {
-                totalColor = colorCopyDuplex + colorPrintDuplex;
+                totalColor = colorCopy + colorPrint;
             }
-            totalColorPrint = colorPrintDuplex.ToString();
-            totalColorCopy = colorCopyDuplex.ToString();
+            totalColorPrint = colorPrint.ToString();
+            totalColorCopy = colorCopy.ToString();
 
             return totalColor.ToString();
         }
@@ -1792,34 +1786,34 @@ namespace PritaVel.Helper
                 oidConsumableLevel[i] = consumableLevel + ".1." + (i + 1); //consumable lavel
             }
 
-            var rusultVarConsumableSupply = GetOidValueBySimpleSnmp(ip, oidConsumableSupply);
-            var rusultVarConsumableMaximum = GetOidValueBySimpleSnmp(ip, oidConsumableMaximum);
-            var rusultVarConsumableLevel = GetOidValueBySimpleSnmp(ip, oidConsumableLevel);
+            var resultConsumableSupply = GetOidValueBySimpleSnmp(ip, oidConsumableSupply);
+            var resultConsumableMaximum = GetOidValueBySimpleSnmp(ip, oidConsumableMaximum);
+            var resultConsumableLevel = GetOidValueBySimpleSnmp(ip, oidConsumableLevel);
 
             // An empty string here, unlike "0" on the earlier exits, tells the caller that the
             // device answered the walk but the value queries failed.
-            if (rusultVarConsumableSupply == null || rusultVarConsumableMaximum == null || rusultVarConsumableLevel == null)
+            if (resultConsumableSupply == null || resultConsumableMaximum == null || resultConsumableLevel == null)
             {
                 blackPercent = cyanPercent = magentaPercent = yellowPercent = "";
                 return;
             }
-            var varConsumableSupply = new string[rusultVarConsumableSupply.Count];
-            var varConsumableMaximum = new string[rusultVarConsumableMaximum.Count];
-            var varConsumableLevel = new string[rusultVarConsumableLevel.Count];
+            var varConsumableSupply = new string[resultConsumableSupply.Count];
+            var varConsumableMaximum = new string[resultConsumableMaximum.Count];
+            var varConsumableLevel = new string[resultConsumableLevel.Count];
             var j = 0;
-            foreach (var item in rusultVarConsumableSupply)
+            foreach (var item in resultConsumableSupply)
             {
                 varConsumableSupply[j] = item.Value.ToString();
                 j++;
             }
             j = 0;
-            foreach (var item in rusultVarConsumableMaximum)
+            foreach (var item in resultConsumableMaximum)
             {
                 varConsumableMaximum[j] = item.Value.ToString();
                 j++;
             }
             j = 0;
-            foreach (var item in rusultVarConsumableLevel)
+            foreach (var item in resultConsumableLevel)
             {
                 varConsumableLevel[j] = item.Value.ToString();
                 j++;
@@ -1906,20 +1900,20 @@ namespace PritaVel.Helper
             return iValue;
         }
 
-        private static string ConsumablePercent(int dvidend, int divisor)
+        private static string ConsumablePercent(int dividend, int divisor)
         {
             // Negative levels are special values from the standard printer MIB supply table, not
             // real amounts. They must be checked before the division, or -3 against a maximum of
             // 100 would be reported as "-3" percent.
-            if (dvidend == -1)  //csumable precent == -1, other level ie: "sufficientForUnknownLevel"
+            if (dividend == -1)  //csumable precent == -1, other level ie: "sufficientForUnknownLevel"
             {
                 return "other";
             }
-            if (dvidend == -2)  //csumable precent == -2, unknown level ie: "unknown"
+            if (dividend == -2)  //csumable precent == -2, unknown level ie: "unknown"
             {
                 return "unknown";
             }
-            if (dvidend == -3)    //This value o indicate that the agent recognizes that some supply has some lavel remaining, but does not recognize enough information to compute a reliable percentage.
+            if (dividend == -3)    //This value o indicate that the agent recognizes that some supply has some lavel remaining, but does not recognize enough information to compute a reliable percentage.
             {
                 return "some";
             }
@@ -1933,7 +1927,7 @@ namespace PritaVel.Helper
             // Multiplying before dividing keeps integer division from truncating to zero. For
             // example, a level of 45 against a maximum of 200 gives 45 * 100 / 200 = 22, but 45 /
             // 200 * 100 would give 0. The result is truncated, never rounded.
-            return (dvidend * 100 / divisor).ToString();
+            return (dividend * 100 / divisor).ToString();
         }
         #endregion
 
@@ -2057,11 +2051,8 @@ namespace PritaVel.Helper
             {
                 var oidValueList = new Dictionary<string, string>();
 
-                var communityString = SnmpCommunity;
-                var version = SnmpVersion.Ver1;  //snmpVersion
-
-                var param = new AgentParameters(new OctetString(communityString));
-                param.Version = version;
+                var param = new AgentParameters(new OctetString(SnmpCommunity));
+                param.Version = SnmpVersion.Ver1;
                 agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
                 var rootOid = new Oid(irootOid);
                 var lastOid = (Oid)rootOid.Clone();
@@ -2136,11 +2127,8 @@ namespace PritaVel.Helper
             {
                 var oidValueList = new Dictionary<Oid, AsnType>();
 
-                var communityString = SnmpCommunity;
-                const SnmpVersion version = SnmpVersion.Ver1;  //snmpVersion
-
-                var param = new AgentParameters(new OctetString(communityString));
-                param.Version = version;
+                var param = new AgentParameters(new OctetString(SnmpCommunity));
+                param.Version = SnmpVersion.Ver1;
                 agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
                 var rootOid = new Oid(irootOid);
                 var lastOid = (Oid)rootOid.Clone();
@@ -2206,11 +2194,8 @@ namespace PritaVel.Helper
             {
                 var oidValueList = new Dictionary<string, AsnType>();
 
-                var communityString = SnmpCommunity;
-                const SnmpVersion version = SnmpVersion.Ver1;  //snmpVersion
-
-                var param = new AgentParameters(new OctetString(communityString));
-                param.Version = version;
+                var param = new AgentParameters(new OctetString(SnmpCommunity));
+                param.Version = SnmpVersion.Ver1;
                 agent = new UdpTarget(new IpAddress(ip), port, 2000, 1);
                 var rootOid = new Oid(irootOid);
                 var lastOid = (Oid)rootOid.Clone();
@@ -2344,8 +2329,8 @@ namespace PritaVel.Helper
                     && DateTime.TryParseExact(
                     modelName.Substring(cidateTagIndex + "CIDATE ".Length, "MM/dd/yyyy".Length),
                     "MM/dd/yyyy",
-                    System.Globalization.CultureInfo.InvariantCulture,
-                    System.Globalization.DateTimeStyles.None,
+                    CultureInfo.InvariantCulture,
+                    DateTimeStyles.None,
                     out dateValue))
                 {
                     return dateValue;
@@ -2362,8 +2347,8 @@ namespace PritaVel.Helper
                     if (lastIndexOpenParen >= 0
                         && modelName.ExtractDelimitedString("(", ")", lastIndexOpenParen, out dateString)
                         && DateTime.TryParseExact(dateString, new[] { "yy.MM.dd", "yyyy.MM.dd" },
-                        System.Globalization.CultureInfo.InvariantCulture,
-                        System.Globalization.DateTimeStyles.None,
+                        CultureInfo.InvariantCulture,
+                        DateTimeStyles.None,
                         out dateValue))
                     {
                         return dateValue;
@@ -2375,8 +2360,8 @@ namespace PritaVel.Helper
                     // description shorter than eleven characters makes Substring throw.
                     var substring = modelName.Substring(modelName.Length - "MMM dd yyyy".Length);
                     if (DateTime.TryParseExact(substring, "MMM dd yyyy",
-                        System.Globalization.CultureInfo.InvariantCulture,
-                        System.Globalization.DateTimeStyles.None,
+                        CultureInfo.InvariantCulture,
+                        DateTimeStyles.None,
                         out dateValue))
                     {
                         return dateValue;
@@ -2399,8 +2384,8 @@ namespace PritaVel.Helper
                             var substring = osString.Substring(osString.Length - "MM-dd-yyyy".Length);
                             if (DateTime.TryParseExact(substring,
                                 "MM-dd-yyyy",
-                                System.Globalization.CultureInfo.InvariantCulture,
-                                System.Globalization.DateTimeStyles.None,
+                                CultureInfo.InvariantCulture,
+                                DateTimeStyles.None,
                                 out dateValue))
                             {
                                 return dateValue;
@@ -2423,7 +2408,7 @@ namespace PritaVel.Helper
                 DateTime dateTimeValue;
                 // The exact yyyyMMdd form is tried before a culture-dependent general parse, so
                 // "20110105" is never read any other way.
-                if (DateTime.TryParseExact(innerData, dateFormat, System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTimeValue)
+                if (DateTime.TryParseExact(innerData, dateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTimeValue)
                     || DateTime.TryParse(innerData, out dateTimeValue))
                 {
                     return dateTimeValue;
@@ -2434,15 +2419,14 @@ namespace PritaVel.Helper
             var ip1Firmware = HpStringToUtf8(GetOidValue(ip, "1.3.6.1.4.1.11.2.3.9.1.1.7.0"));
             const string fwverTag = ";FWVER:";
             const string fwverFormat = "yyyyMMdd";
-            var temp = ip1Firmware;
-            string tempString;
+            string fwverString;
             // The date is the text between ";FWVER:" and the next ";", for example
             // "...;FWVER:20110105;..." gives 20110105.
-            if (temp != null
-                && temp.ExtractDelimitedString(fwverTag, ";", 0, out tempString))
+            if (ip1Firmware != null
+                && ip1Firmware.ExtractDelimitedString(fwverTag, ";", 0, out fwverString))
             {
                 DateTime fwverDateTime;
-                if (DateTime.TryParseExact(tempString, fwverFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out fwverDateTime))
+                if (DateTime.TryParseExact(fwverString, fwverFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out fwverDateTime))
                 {
                     return fwverDateTime;
                 }
@@ -2472,7 +2456,7 @@ namespace PritaVel.Helper
                 DateTime rfDateTime;
                 // Only the first six characters are parsed, as yyMMdd. A shorter reply gives no date.
                 if (rf1Firmware.Length >= rfverFormat.Length
-                    && DateTime.TryParseExact(rf1Firmware.Substring(0, rfverFormat.Length), rfverFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out rfDateTime))
+                    && DateTime.TryParseExact(rf1Firmware.Substring(0, rfverFormat.Length), rfverFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out rfDateTime))
                 {
                     return rfDateTime;
                 }
