@@ -25,8 +25,8 @@ namespace PritaVel.Helper.CryptTool
         /// <returns></returns>
         public static RSAKey GetRASKey()
         {
-            System.Security.Cryptography.RSACryptoServiceProvider.UseMachineKeyStore = true;
-            using (RSACryptoServiceProvider p = new System.Security.Cryptography.RSACryptoServiceProvider(RsaKeySize))
+            RSACryptoServiceProvider.UseMachineKeyStore = true;
+            using (RSACryptoServiceProvider p = new RSACryptoServiceProvider(RsaKeySize))
             {
                 var rp = p.ExportParameters(true);  //True时包含私钥，False只包含公钥
                 string publicKey = ComponentKey(rp.Exponent, rp.Modulus);
